@@ -98,8 +98,8 @@ namespace WindowsFormsApp10
             TextBox textBox = sender as TextBox;
             string decimalSeparator = CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
 
-            // Allows only one decimal mark. '.' and ',' are both checked because line 167 accepts
-            // either of them.
+            // Allows only one decimal mark. '.' and ',' are both checked because btnCalculate_Click
+            // accepts either of them.
             if ((e.KeyChar == '.' || e.KeyChar == ',') &&
                 (textBox.Text.Contains(decimalSeparator) || textBox.Text.Contains(".") || textBox.Text.Contains(",")))
             {
