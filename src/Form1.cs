@@ -117,7 +117,7 @@ namespace WindowsFormsApp10
                 return;
 
             // Сохраняем исходную позицию курсора
-            int originalCursorPosition = textBox.Text.Length - textBox.SelectionStart;
+            int cursorPositionFromEnd = textBox.Text.Length - textBox.SelectionStart;
 
             // Удаляем пробелы
             string digitsOnly = textBox.Text.Replace(" ", "");
@@ -150,7 +150,7 @@ namespace WindowsFormsApp10
             textBox.Text = formatted;
 
             // Восстанавливаем позицию курсора
-            textBox.SelectionStart = Math.Max(0, formatted.Length - originalCursorPosition);
+            textBox.SelectionStart = Math.Max(0, formatted.Length - cursorPositionFromEnd);
         }
 
         private string FormatNumber(long number)
